@@ -2,6 +2,7 @@ namespace Subassembly
 {
     using System;
     using System.IO;
+    using System.Linq;
     using System.CodeDom.Compiler;
     using System.Reflection;
     using System.Windows.Forms;
@@ -44,8 +45,6 @@ namespace Subassembly
                     if (dllWriteTime < templateWriteTime)
                         needRegenerateProxyDll = true;
                 }
-                else
-                    return;
             }
 
             if (true == needRegenerateProxyDll)
@@ -77,12 +76,12 @@ namespace Subassembly
         // Initialize methods
         private static void InitializeMethods(string dllFile)
         {
-            // On any failure the method and instance fields stay null.
+            // Any failure throws out of the static constructor, with its cause inside.
             try
             {
                 Assembly assm = Assembly.LoadFrom(dllFile);
                 // Passing true makes GetType throw when the type is absent, which leads to the
-                // empty catch.
+                // catch.
                 Type type = assm.GetType("Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_3_Zeile_4_V2019_1", true);
                 _DrawMethod = type.GetMethod("Draw");
                 _GetLogicalNamesMethod = type.GetMethod("GetLogicalNames");
@@ -91,8 +90,9 @@ namespace Subassembly
                 // A single shared instance receives every forwarded call.
                 _subassemblyProxy = Activator.CreateInstance(type);
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                throw new System.ApplicationException("Failed to load proxy dll!", e);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Subassembly
                 CompilerResults cr = cpr.CompileAssemblyFromSource(param, sourceCodes);
                 if (cr.Errors.HasErrors)
                 {
-                    throw new System.ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+                    throw new System.ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, cr.Errors.Cast<CompilerError>()));
                 }
             }
         }

@@ -47,7 +47,7 @@ public class SubassemblyTests : IDisposable
     }
 
     [Fact]
-    public void TheProxyIsRebuiltOnlyWhenTheTemplateIsNewer()
+    public void TheProxyIsRebuiltOnlyWhenTheTemplateIsNewerAndKeptWithoutOne()
     {
         RunHost();
         File.WriteAllText(Template, File.ReadAllText(Template).Replace("%Version_Proxy%", "rebuilt"));
@@ -57,6 +57,8 @@ public class SubassemblyTests : IDisposable
         File.SetLastWriteTime(Template, built);
         Assert.DoesNotContain("rebuilt", RunHost());
         File.SetLastWriteTime(Template, built.AddSeconds(1));
+        Assert.Contains("rebuilt", RunHost());
+        File.Delete(Template);
         Assert.Contains("rebuilt", RunHost());
     }
 
