@@ -56,10 +56,7 @@ namespace Subassembly
                 allCodeStrings = allCodeStrings.Replace("%XamlFileName_Proxy%", "461ae2126dac470c889c33c12b3adcaf");
                 allCodeStrings = allCodeStrings.Replace("%Version_Proxy%", "13.0.613.0");
 
-                string winFormDll = "System.Windows.Forms.dll";
-                string useCsDll = "Microsoft.CSharp.dll";
-                string useSystemDll = "System.dll";
-                string[] assemblies = {winFormDll, useCsDll, useSystemDll};
+                string[] assemblies = {"System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll"};
 
                 //Delete old dll file
                 if (File.Exists(proxyDllFilePath))
